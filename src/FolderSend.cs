@@ -1,0 +1,163 @@
+using System;
+using System.IO;
+using System.Windows.Forms;
+using AlraVio;
+using AlraVio.Properties;
+using System.Net;
+
+
+namespace AlraVio
+{
+    class FolderSend
+    {
+        ValvabexFtpClient MyFtpClient ;
+        int FileCount = 0;
+        static FolderSend()
+        {
+
+        }
+
+        private SpinIcon MySpinIcon;
+
+        public void Init(NotifyIcon Icon)
+        {
+        }
+
+        /// <summary>
+        /// Denne metode er kaldt, hvis der er filer i .Filagent
+        /// Den overføre alle filer der matcher det indstillede filter.
+        /// </summary>
+        public void EmptyFolder()
+        {
+            DirectoryInfo FolderInfo = new DirectoryInfo(AlraVio.Properties.Settings.Default.UnhandledFiles);
+            // FileFilter is a wildcard pattern such as "*.jpg", matched against the unhandled
+            // folder only.
+            FileSystemInfo[] Files = FolderInfo.GetFileSystemInfos(AlraVio.Properties.Settings.Default.FileFilter);
+
+            if (AlraVio.Properties.Settings.Default.UseWebShop)
+            {
+                NetworkCredential ftpWebCredential = new NetworkCredential(
+                Settings.Default.WebUser, Settings.Default.WebPWD);
+                // Credentials are only needed for the web shop upload; the server send reads its
+                // own settings.
+                MyFtpClient = new ValvabexFtpClient(ftpWebCredential);
+            }
+            else
+            {
+                MyFtpClient = new ValvabexFtpClient();
+            }
+
+            MySpinIcon = new SpinIcon();
+            FileCount = 0;
+            for (int j=0; j<Files.Length;j++)    
+            {
+                FileCount++;
+                PictureResize MyPictureResize = new PictureResize();
+
+                try
+                {
+                    // Test at filen er tilgængelig læs
+                    FileStream MyFileStrema = 
+                        File.Open(Files[j].FullName.ToString(),FileMode.Open);
+                    Program.MyMain.notifyIcon1.Text = "Overførsel af:\n" + Files[j].Name;
+                    MyFileStrema.Dispose();
+
+                    //Kopiere filen til vores egen backedu folder
+                    if (File.Exists(AlraVio.Properties.Settings.Default.HandledFiles + "/" + Files[j].Name.ToString()))
+                    {
+                        FileInfo FilInfoSource = new FileInfo(Files[j].FullName);
+                        FileInfo FilInfoDest = new FileInfo(AlraVio.Properties.Settings.Default.HandledFiles + "/" + Files[j].Name.ToString());
+                        // A backup of 200 bytes or less is replaced only when the new file is at
+                        // least as large; any file over 200 bytes always replaces it.
+                        if (FilInfoSource.Length >200 || FilInfoSource.Length >= FilInfoDest.Length)
+                        {
+                            File.Delete(AlraVio.Properties.Settings.Default.HandledFiles + "/" + Files[j].Name.ToString());
+                        }
+                    }
+                    try
+                    {
+                        File.Copy(AlraVio.Properties.Settings.Default.UnhandledFiles + "/" + Files[j].Name.ToString(),
+                        AlraVio.Properties.Settings.Default.HandledFiles + "/" + Files[j].Name.ToString());
+
+                    }
+                    catch (IOException MyErr)
+                    {
+                        Program.MyMain.notifyIcon1.ShowBalloonTip(0, "Fejl", 
+                            MyErr.Message, ToolTipIcon.Error);
+                    }
+
+                    //Omformater
+                    Program.MyMain.notifyIcon1.Text = "Omformaterer:\n" + Files[j].Name;
+                    // Resize works on the file in place, so the backup copied above keeps the
+                    // original.
+                    MyPictureResize.Resize(Files[j].FullName.ToString());
+                    MyPictureResize = null;
+
+                    //Send til webshop, hvis det er aktiveret
+                    Program.MyMain.notifyIcon1.Text = "Overfører:\n" + Files[j].Name;
+                    if (AlraVio.Properties.Settings.Default.UseWebShop)
+                    {
+                        // The result is not checked here; SendFileSftp reads it through
+                        // SendFileToWebOK, while the shared-folder move ignores it.
+                        bool okWeb = MyFtpClient.SendFileToWeb(
+                            Files[j].FullName.ToString(),
+                            Files[j].Name.ToString());
+                    }
+
+                    //Send til hovedFTP serveren
+                    if (AlraVio.Properties.Settings.Default.DSMhosting)
+                    {
+                        // Brug Chilkat drivern. 
+                            MyFtpClient.SendFileSftp(
+                            Files[j].FullName.ToString(),
+                            Files[j].Name.ToString());
+                    }
+                    else
+                    {
+                        try
+                        {
+                            // File.Move throws when the target exists, so an older copy in the
+                            // shared folder is removed first.
+                            if (File.Exists(AlraVio.Properties.Settings.Default.RemoteFolder + "\\" + Files[j].Name.ToString()))
+                            {
+                                File.Delete(AlraVio.Properties.Settings.Default.RemoteFolder + "\\" + Files[j].Name.ToString());
+                            }
+                            File.Move(Files[j].FullName.ToString(),
+                                AlraVio.Properties.Settings.Default.RemoteFolder + "\\" + Files[j].Name.ToString());
+
+                        }
+                        catch (IOException MyErr)
+                        {
+                            Program.MyMain.notifyIcon1.ShowBalloonTip(0, "Fejl Move", 
+                                MyErr.Message, ToolTipIcon.Error);
+                        }
+                    }
+                }
+
+                catch (IOException) //Fil ej kla læs/skriv fil, hvis filen ikke er klar
+                {
+                    FileCount--;     //til brug af Icon "gik i sig selv"
+                    // Retries the same file on the next pass; a file that stays locked keeps this
+                    // loop busy indefinitely.
+                    j--;            //Lukket prøver til at læse igen
+                }
+
+                catch (Exception MyErr)
+                {
+                    Program.MyMain.notifyIcon1.ShowBalloonTip(0, "Fejl",
+                        MyErr.Message + "\n" +  (MyErr.InnerException == null ? "" : MyErr.InnerException.Message),
+                        ToolTipIcon.Error);
+                }
+            }
+        }
+
+        private void FileSend(object obj, EventArgs e)
+        {
+            FileCount--;
+            if (FileCount == 0)
+            {
+
+            }
+        }
+    }
+}
