@@ -69,7 +69,8 @@ namespace AlraVio
                 // bitmap.
                 foreach (PropertyItem PropItem in imgNew.PropertyItems)
                 {
-                    bmpNew.SetPropertyItem(PropItem);
+                    // Mono's libgdiplus refuses items on a bitmap made in memory; those are skipped.
+                    try { bmpNew.SetPropertyItem(PropItem); } catch (NotSupportedException) { }
                 }
 
                 PropertyItem PropItemOrientation = null;

@@ -88,9 +88,9 @@ namespace AlraVio
             //Sikre at vi ved hvis der bliver forbindelse til serveren
             NetworkChange.NetworkAvailabilityChanged += new NetworkAvailabilityChangedEventHandler(MyNetworkChanged);
 
-            // Shows the settings form first when settings are missing; the check then runs again
-            // on the values just saved.
-            if (!CheckIfSettingsOK()) 
+            // Shows the settings form first when settings are missing or a failed start asked for
+            // it; the check then runs again on the values just saved.
+            if (!CheckIfSettingsOK() || Settings.Default.ShowSettingsAtStartUp) 
                 Application.Run(new AppSettings());
 
             if (CheckIfSettingsOK() && CheckIfFoldersOK())

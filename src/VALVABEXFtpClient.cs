@@ -175,14 +175,13 @@ namespace AlraVio
             {
                 // The lower-cased name is only the remote name; the delete and move below use
                 // fileName unchanged.
-                DosFtp(
+                bool sent = DosFtp(
                     Properties.Settings.Default.Server,
                     Properties.Settings.Default.User,
                     Properties.Settings.Default.PWD,
                     fullPath, fileName.ToLower());
-                // DosFtp reports failure by returning false, and that result is dropped here, so a
-                // failed SFTP send still deletes the file when the web shop step succeeded.
-                if (SendFileToWebOK)
+                // Deleted only when both the SFTP send and the web shop step succeeded.
+                if (sent && SendFileToWebOK)
                 {
                     try
                     {
@@ -335,9 +334,7 @@ namespace AlraVio
                 WriteEntry(
                     string.Format(
                     "Chilkat sftp OpenFile failed\r\n {0}",sftp.LastErrorText));
-                // LastResult is still true from InitializeSftp, so an OpenFile failure returns
-                // true to the caller.
-                return LastResult;
+                return false;
             }
 
             // Upload the file:
@@ -434,8 +431,7 @@ namespace AlraVio
             WriteEntry(
                 string.Format("Chilkat sftp OpenFile failed\r\n {0}",
                     sftp.LastErrorText));
-            // LastResult is still true here, so an OpenFile failure returns true.
-            return LastResult;
+            return false;
         }
 
         // Upload the file:
