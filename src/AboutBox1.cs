@@ -90,7 +90,7 @@ namespace AlraVio
             this.MinimizeBox = false;
             this.Name = "AboutBox1";
             this.ShowInTaskbar = false;
-            this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
+            this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
             this.Text = "Om VALVABEX Filagent";
             this.ResumeLayout(false);
         }

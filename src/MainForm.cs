@@ -200,9 +200,9 @@ namespace AlraVio
         /// <param name="e"></param>
         void afslutToolStripMenuItem_Click_1(object sender, EventArgs e)
         {
-            // Closing this form is the only exit offered in the menu. Disposal then clears the
-            // tray icon.
-            this.Close();
+            // The only exit offered in the menu. Exit closes and disposes every form, which clears
+            // the tray icon; under Mono this disabled form ignores its own Close.
+            Application.Exit();
         }
 
         /// <summary>
@@ -218,6 +218,9 @@ namespace AlraVio
             // ShowDialog blocks until the settings window closes. The restart that follows runs
             // however the dialog was closed, so settings are reloaded each time.
             asettings.ShowDialog();
+            // A form shown with ShowDialog is not disposed when it closes; left to the finalizer,
+            // it keeps the old process from ending under Mono after the restart.
+            asettings.Dispose();
 
             // And now restart ...
             Program.RestartApp();
