@@ -14,6 +14,7 @@ namespace Chilkat
         string host;
         int port;
         SftpClient client;
+        int lastHandle;
         Dictionary<string, Stream> handles = new Dictionary<string, Stream>();
 
         public int ConnectTimeoutMs { get; set; }
@@ -66,7 +67,7 @@ namespace Chilkat
                 Stream stream = client.Open(remotePath,
                     createDisposition == "openOrCreate" ? FileMode.OpenOrCreate : FileMode.Create,
                     access == "readOnly" ? FileAccess.Read : access == "writeOnly" ? FileAccess.Write : FileAccess.ReadWrite);
-                handle = (handles.Count + 1).ToString();
+                handle = (++lastHandle).ToString();
                 handles[handle] = stream;
             });
             return handle;
