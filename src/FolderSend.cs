@@ -49,6 +49,7 @@ namespace AlraVio
 
             MySpinIcon = new SpinIcon();
             FileCount = 0;
+            int Tries = 0;
             for (int j=0; j<Files.Length;j++)    
             {
                 FileCount++;
@@ -59,7 +60,7 @@ namespace AlraVio
                     // Test at filen er tilgængelig læs
                     FileStream MyFileStrema = 
                         File.Open(Files[j].FullName.ToString(),FileMode.Open);
-                    Program.MyMain.notifyIcon1.Text = "Overførsel af:\n" + Files[j].Name;
+                    Program.MyMain.notifyIcon1.Text = TrayText("Overførsel af:\n" + Files[j].Name);
                     MyFileStrema.Dispose();
 
                     //Kopiere filen til vores egen backedu folder
@@ -87,14 +88,14 @@ namespace AlraVio
                     }
 
                     //Omformater
-                    Program.MyMain.notifyIcon1.Text = "Omformaterer:\n" + Files[j].Name;
+                    Program.MyMain.notifyIcon1.Text = TrayText("Omformaterer:\n" + Files[j].Name);
                     // Resize works on the file in place, so the backup copied above keeps the
                     // original.
                     MyPictureResize.Resize(Files[j].FullName.ToString());
                     MyPictureResize = null;
 
                     //Send til webshop, hvis det er aktiveret
-                    Program.MyMain.notifyIcon1.Text = "Overfører:\n" + Files[j].Name;
+                    Program.MyMain.notifyIcon1.Text = TrayText("Overfører:\n" + Files[j].Name);
                     if (AlraVio.Properties.Settings.Default.UseWebShop)
                     {
                         // The result is not checked here; SendFileSftp reads it through
@@ -132,14 +133,29 @@ namespace AlraVio
                                 MyErr.Message, ToolTipIcon.Error);
                         }
                     }
+                    Tries = 0;
                 }
 
-                catch (IOException) //Fil ej kla læs/skriv fil, hvis filen ikke er klar
+                catch (IOException MyErr) //Fil ej kla læs/skriv fil, hvis filen ikke er klar
                 {
                     FileCount--;     //til brug af Icon "gik i sig selv"
-                    // Retries the same file on the next pass; a file that stays locked keeps this
-                    // loop busy indefinitely.
-                    j--;            //Lukket prøver til at læse igen
+                    // A file still being written is tried again after a pause, ten times at most,
+                    // then reported and left for the next pass; a file that is gone was sent by
+                    // another pass.
+                    if (!File.Exists(Files[j].FullName))
+                    {
+                        Tries = 0;
+                    }
+                    else if (++Tries < 10)
+                    {
+                        System.Threading.Thread.Sleep(500);
+                        j--;            //Lukket prøver til at læse igen
+                    }
+                    else
+                    {
+                        Tries = 0;
+                        Program.MyMain.notifyIcon1.ShowBalloonTip(0, "Fejl", MyErr.Message, ToolTipIcon.Error);
+                    }
                 }
 
                 catch (Exception MyErr)
@@ -149,6 +165,14 @@ namespace AlraVio
                         ToolTipIcon.Error);
                 }
             }
+        }
+
+        /// <summary>
+        /// NotifyIcon.Text takes at most 63 characters, so a longer text is cut there.
+        /// </summary>
+        private static string TrayText(string Text)
+        {
+            return Text.Length > 63 ? Text.Substring(0, 63) : Text;
         }
 
         private void FileSend(object obj, EventArgs e)

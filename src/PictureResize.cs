@@ -130,6 +130,7 @@ namespace AlraVio
                 catch (ExternalException e)
                 {
                     Program.MyMain.notifyIcon1.ShowBalloonTip(0, "Fejl", e.Message, ToolTipIcon.Error);
+                    bmpNew.Dispose();
                     return false;
                 }
 

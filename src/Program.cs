@@ -29,7 +29,8 @@ namespace AlraVio
         {
             DirectoryInfo DirFilyter = new DirectoryInfo(AlraVio.Properties.Settings.Default.UnhandledFiles);
             FileInfo[] DotJpgs = DirFilyter.GetFiles(AlraVio.Properties.Settings.Default.FileFilter);
-            if (DotJpgs.Length == 0)
+            // A file deleted before RunFileWatchPart has made the SpinIcon finds none to stop.
+            if (DotJpgs.Length == 0 && MySpinIcon != null)
             {
                 MySpinIcon.ValvabexSpinStop();
             }
@@ -60,6 +61,8 @@ namespace AlraVio
 
         private static void MyNetworkChanged(object sender, NetworkAvailabilityEventArgs e)
         {
+            // The tray icon exists only once RunFileWatchPart has made the main form.
+            if (MyMain == null) return;
             if (e.IsAvailable)
             {
                 MyMain.notifyIcon1.Icon = Resources.valvabex01;
@@ -154,9 +157,9 @@ namespace AlraVio
         {
             bool DSMhosting = Settings.Default.DSMhosting;
 
-            // With SFTP the unhandled and remote folders are not checked, since RemoteFolder is
-            // then a server path.
-            if ((DSMhosting && Directory.Exists(Settings.Default.HandledFiles) && Directory.Exists(Settings.Default.ErrorFolder) )
+            // With SFTP the remote folder is not checked, since RemoteFolder is then a server path;
+            // the unhandled folder is checked in both modes, as the file watcher needs it.
+            if ((DSMhosting && Directory.Exists(Settings.Default.UnhandledFiles) && Directory.Exists(Settings.Default.HandledFiles) && Directory.Exists(Settings.Default.ErrorFolder) )
                 || (!DSMhosting && Directory.Exists(Settings.Default.RemoteFolder) && 
                     Directory.Exists(Settings.Default.UnhandledFiles) && 
                     Directory.Exists(Settings.Default.HandledFiles)  )  )

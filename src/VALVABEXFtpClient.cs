@@ -83,7 +83,7 @@ namespace AlraVio
                     //Kan ikke tilgå serveren
                     Program.MyMain.notifyIcon1.Icon = Properties.Resources.valvabexError;
                     Program.MyMain.notifyIcon1.ShowBalloonTip(0, "Fejl", 
-                        Err.InnerException.Message, ToolTipIcon.Error);
+                        (Err.InnerException ?? Err).Message, ToolTipIcon.Error);
                 }
             }
             FtpClient.Dispose();
@@ -155,10 +155,9 @@ namespace AlraVio
                 {
                     //Der kunne ikke oprettes forbindelse til serveren
                     Program.MyMain.notifyIcon1.Icon = Properties.Resources.valvabexError;
-                    // With no response the cause sits in the inner exception, which this line
-                    // assumes is set.
+                    // With no response the cause sits in the inner exception, when there is one.
                     Program.MyMain.notifyIcon1.ShowBalloonTip(0, "Fejl", 
-                        Err.InnerException.Message, ToolTipIcon.Error);
+                        (Err.InnerException ?? Err).Message, ToolTipIcon.Error);
                 }
                 //Ved alle fejl flyttes filerne til en fejlmappe
                 MovePicture(Path.Combine(Settings.Default.UnhandledFiles, LocalFileName),
@@ -241,7 +240,7 @@ namespace AlraVio
                 {
                     Program.MyMain.notifyIcon1.Icon = Properties.Resources.valvabexError;
                     Program.MyMain.notifyIcon1.ShowBalloonTip(0, "Fejl Webshop", 
-                        Err.InnerException.Message, ToolTipIcon.Error);
+                        (Err.InnerException ?? Err).Message, ToolTipIcon.Error);
                 }
                 retur = false;
             }
@@ -374,8 +373,8 @@ namespace AlraVio
         string UserName=User;
         string Password=Passwd;
         if (Target == null || Target.Length == 0) Target = Filename;
-        // Path.Combine puts the remote name under RemoteFolder using the Windows separator "\".
-        Target = Path.Combine(Settings.Default.RemoteFolder,Target);
+        // Path.Combine puts the remote name under RemoteFolder; SFTP paths take "/" on every system.
+        Target = Path.Combine(Settings.Default.RemoteFolder,Target).Replace(Path.DirectorySeparatorChar, '/');
     
         //  Log attempts
         WriteEntry(string.Format("JMAsFTP {0} {1} {2} {3} {4}\r\n",

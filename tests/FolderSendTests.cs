@@ -16,6 +16,9 @@ namespace AlraVio.Tests
         {
             DrawJpeg(Path.Combine(Settings.Default.UnhandledFiles, "Foto1.jpg"), 400, 300);
             long original = new FileInfo(Path.Combine(Settings.Default.UnhandledFiles, "Foto1.jpg")).Length;
+            // "Overførsel af:\n" and this name pass the tray text's 63 characters.
+            string longName = "Bryllup_Hansen_Jensen_Kirken_Ceremoni_Portraet_001.jpg";
+            DrawJpeg(Path.Combine(Settings.Default.UnhandledFiles, longName), 400, 300);
 
             new FolderSend().EmptyFolder();
 
@@ -25,6 +28,21 @@ namespace AlraVio.Tests
             {
                 Assert.Equal(new Size(1600, 1200), sent.Size);
             }
+            Assert.True(File.Exists(Path.Combine(Settings.Default.RemoteFolder, longName)));
+        }
+
+        [Fact]
+        public void LockedFile_IsReportedAndLeft_WhileTheNextIsSent()
+        {
+            string locked = DrawJpeg(Path.Combine(Settings.Default.UnhandledFiles, "A_laast.jpg"), 400, 300);
+            DrawJpeg(Path.Combine(Settings.Default.UnhandledFiles, "B.jpg"), 400, 300);
+            using (File.Open(locked, FileMode.Open, FileAccess.Read, FileShare.None))
+            {
+                System.Threading.Tasks.Task pass = System.Threading.Tasks.Task.Run(() => new FolderSend().EmptyFolder());
+                Assert.True(pass.Wait(TimeSpan.FromSeconds(30)));
+            }
+            Assert.True(File.Exists(locked));
+            Assert.True(File.Exists(Path.Combine(Settings.Default.RemoteFolder, "B.jpg")));
         }
 
         [Fact]

@@ -35,6 +35,9 @@ namespace AlraVio.Tests
 
             Settings.Default.DSMhosting = true;
             Assert.True(Program.CheckIfFoldersOK());
+            Directory.Delete(Settings.Default.UnhandledFiles);
+            Assert.False(Program.CheckIfFoldersOK());
+            Folder("unhandled");
             Directory.Delete(Settings.Default.ErrorFolder);
             Assert.False(Program.CheckIfFoldersOK());
         }
