@@ -64,13 +64,13 @@ namespace AlraVio
             this.components = new System.ComponentModel.Container();
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(MainForm));
             this.menuStrip1 = new System.Windows.Forms.ContextMenuStrip(this.components);
-            this.toolStripMenuItem2 = new System.Windows.Forms.ToolStripMenuItem();
-            this.toolStripMenuItem1 = new System.Windows.Forms.ToolStripMenuItem();
+            this.ubehandledeFilerToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+            this.behandledeFilerToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.genstartToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
-            this.visOpsætningVedOpstartToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+            this.retOpsætningToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.omVALVABEXFilagentToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.afslutToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
-            this.toolStripMenuItem3 = new System.Windows.Forms.ToolStripMenuItem();
+            this.hjælpToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.notifyIcon1 = new System.Windows.Forms.NotifyIcon(this.components);
             this.fejledeFilerToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.menuStrip1.SuspendLayout();
@@ -79,31 +79,31 @@ namespace AlraVio
             // menuStrip1
             // 
             this.menuStrip1.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
-            this.toolStripMenuItem2,
-            this.toolStripMenuItem1,
+            this.ubehandledeFilerToolStripMenuItem,
+            this.behandledeFilerToolStripMenuItem,
             this.fejledeFilerToolStripMenuItem,
             this.genstartToolStripMenuItem,
-            this.visOpsætningVedOpstartToolStripMenuItem,
+            this.retOpsætningToolStripMenuItem,
             this.omVALVABEXFilagentToolStripMenuItem,
             this.afslutToolStripMenuItem,
-            this.toolStripMenuItem3});
+            this.hjælpToolStripMenuItem});
             this.menuStrip1.Name = "contextMenuStrip1";
             this.menuStrip1.Size = new System.Drawing.Size(170, 202);
             this.menuStrip1.Opening += new System.ComponentModel.CancelEventHandler(this.menuStrip1_Opening);
             // 
-            // toolStripMenuItem2
+            // ubehandledeFilerToolStripMenuItem
             // 
-            this.toolStripMenuItem2.Name = "toolStripMenuItem2";
-            this.toolStripMenuItem2.Size = new System.Drawing.Size(169, 22);
-            this.toolStripMenuItem2.Text = "&Ubehandlede Filer";
-            this.toolStripMenuItem2.Click += new System.EventHandler(this.toolStripMenuItem2_Click);
+            this.ubehandledeFilerToolStripMenuItem.Name = "ubehandledeFilerToolStripMenuItem";
+            this.ubehandledeFilerToolStripMenuItem.Size = new System.Drawing.Size(169, 22);
+            this.ubehandledeFilerToolStripMenuItem.Text = "&Ubehandlede Filer";
+            this.ubehandledeFilerToolStripMenuItem.Click += new System.EventHandler(this.ubehandledeFilerToolStripMenuItem_Click);
             // 
-            // toolStripMenuItem1
+            // behandledeFilerToolStripMenuItem
             // 
-            this.toolStripMenuItem1.Name = "toolStripMenuItem1";
-            this.toolStripMenuItem1.Size = new System.Drawing.Size(169, 22);
-            this.toolStripMenuItem1.Text = "&Behandlede Filer";
-            this.toolStripMenuItem1.Click += new System.EventHandler(this.toolStripMenuItem1_Click);
+            this.behandledeFilerToolStripMenuItem.Name = "behandledeFilerToolStripMenuItem";
+            this.behandledeFilerToolStripMenuItem.Size = new System.Drawing.Size(169, 22);
+            this.behandledeFilerToolStripMenuItem.Text = "&Behandlede Filer";
+            this.behandledeFilerToolStripMenuItem.Click += new System.EventHandler(this.behandledeFilerToolStripMenuItem_Click);
             // 
             // genstartToolStripMenuItem
             // 
@@ -114,13 +114,13 @@ namespace AlraVio
             this.genstartToolStripMenuItem.Visible = false;
             this.genstartToolStripMenuItem.Click += new System.EventHandler(this.genstartToolStripMenuItem_Click);
             // 
-            // visOpsætningVedOpstartToolStripMenuItem
+            // retOpsætningToolStripMenuItem
             // 
-            this.visOpsætningVedOpstartToolStripMenuItem.Image = global::AlraVio.Properties.Resources.Tool;
-            this.visOpsætningVedOpstartToolStripMenuItem.Name = "visOpsætningVedOpstartToolStripMenuItem";
-            this.visOpsætningVedOpstartToolStripMenuItem.Size = new System.Drawing.Size(169, 22);
-            this.visOpsætningVedOpstartToolStripMenuItem.Text = "Ret Opsætning ";
-            this.visOpsætningVedOpstartToolStripMenuItem.Click += new System.EventHandler(this.visOpsætningVedOpstartToolStripMenuItem_Click);
+            this.retOpsætningToolStripMenuItem.Image = global::AlraVio.Properties.Resources.Tool;
+            this.retOpsætningToolStripMenuItem.Name = "retOpsætningToolStripMenuItem";
+            this.retOpsætningToolStripMenuItem.Size = new System.Drawing.Size(169, 22);
+            this.retOpsætningToolStripMenuItem.Text = "Ret Opsætning ";
+            this.retOpsætningToolStripMenuItem.Click += new System.EventHandler(this.retOpsætningToolStripMenuItem_Click);
             // 
             // omVALVABEXFilagentToolStripMenuItem
             // 
@@ -135,14 +135,14 @@ namespace AlraVio
             this.afslutToolStripMenuItem.Name = "afslutToolStripMenuItem";
             this.afslutToolStripMenuItem.Size = new System.Drawing.Size(169, 22);
             this.afslutToolStripMenuItem.Text = "&Afslut";
-            this.afslutToolStripMenuItem.Click += new System.EventHandler(this.afslutToolStripMenuItem_Click_1);
+            this.afslutToolStripMenuItem.Click += new System.EventHandler(this.afslutToolStripMenuItem_Click);
             // 
-            // toolStripMenuItem3
+            // hjælpToolStripMenuItem
             // 
-            this.toolStripMenuItem3.Name = "toolStripMenuItem3";
-            this.toolStripMenuItem3.Size = new System.Drawing.Size(169, 22);
-            this.toolStripMenuItem3.Text = "&Hjælp";
-            this.toolStripMenuItem3.Click += new System.EventHandler(this.toolStripMenuItem3_Click);
+            this.hjælpToolStripMenuItem.Name = "hjælpToolStripMenuItem";
+            this.hjælpToolStripMenuItem.Size = new System.Drawing.Size(169, 22);
+            this.hjælpToolStripMenuItem.Text = "&Hjælp";
+            this.hjælpToolStripMenuItem.Click += new System.EventHandler(this.hjælpToolStripMenuItem_Click);
             // 
             // notifyIcon1
             // 
@@ -198,7 +198,7 @@ namespace AlraVio
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        void afslutToolStripMenuItem_Click_1(object sender, EventArgs e)
+        void afslutToolStripMenuItem_Click(object sender, EventArgs e)
         {
             // The only exit offered in the menu. Exit closes and disposes every form, which clears
             // the tray icon; under Mono this disabled form ignores its own Close.
@@ -211,7 +211,7 @@ namespace AlraVio
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        void visOpsætningVedOpstartToolStripMenuItem_Click(object sender, EventArgs e)
+        void retOpsætningToolStripMenuItem_Click(object sender, EventArgs e)
         {
             // Bring up VALVABEX Filagent Settings Form
             AppSettings asettings = new AppSettings();
@@ -295,19 +295,19 @@ namespace AlraVio
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void toolStripMenuItem1_Click(object sender, EventArgs e)
+        private void behandledeFilerToolStripMenuItem_Click(object sender, EventArgs e)
         {
             // Process.Start on a folder path opens it in the shell's file browser. The path comes
             // straight from settings.
             Process.Start(Settings.Default.HandledFiles);
         }
 
-        private void toolStripMenuItem2_Click(object sender, EventArgs e)
+        private void ubehandledeFilerToolStripMenuItem_Click(object sender, EventArgs e)
         {
             Process.Start(Settings.Default.UnhandledFiles);
         }
 
-        private void toolStripMenuItem3_Click(object sender, EventArgs e)
+        private void hjælpToolStripMenuItem_Click(object sender, EventArgs e)
         {
             // The Support setting is opened by the shell with its default handler, such as the
             // browser for a help page.
@@ -331,13 +331,13 @@ namespace AlraVio
         /// </summary>
         private ContextMenuStrip menuStrip1;
         
-        private ToolStripMenuItem visOpsætningVedOpstartToolStripMenuItem;
+        private ToolStripMenuItem retOpsætningToolStripMenuItem;
         private ToolStripMenuItem omVALVABEXFilagentToolStripMenuItem;
         private ToolStripMenuItem afslutToolStripMenuItem;
-        private ToolStripMenuItem toolStripMenuItem2;
-        private ToolStripMenuItem toolStripMenuItem1;
+        private ToolStripMenuItem ubehandledeFilerToolStripMenuItem;
+        private ToolStripMenuItem behandledeFilerToolStripMenuItem;
         private ToolStripMenuItem genstartToolStripMenuItem;
-        private ToolStripMenuItem toolStripMenuItem3;
+        private ToolStripMenuItem hjælpToolStripMenuItem;
         private ToolStripMenuItem fejledeFilerToolStripMenuItem;
     }
 }
