@@ -58,10 +58,10 @@ namespace AlraVio
                 try
                 {
                     // Test at filen er tilgængelig læs
-                    FileStream MyFileStrema = 
+                    FileStream MyFileStream = 
                         File.Open(Files[j].FullName.ToString(),FileMode.Open);
                     Program.MyMain.notifyIcon1.Text = TrayText("Overførsel af:\n" + Files[j].Name);
-                    MyFileStrema.Dispose();
+                    MyFileStream.Dispose();
 
                     //Kopiere filen til vores egen backedu folder
                     if (File.Exists(AlraVio.Properties.Settings.Default.HandledFiles + "/" + Files[j].Name.ToString()))

@@ -82,8 +82,8 @@ namespace AlraVio
                     PropItemOrientation = imgNew.GetPropertyItem(0x0112);
 
                     // We need to rotate as well.
-                    Byte[] pixels = PropItemOrientation.Value;
-                    switch (pixels[0])
+                    Byte[] orientation = PropItemOrientation.Value;
+                    switch (orientation[0])
                     {
                         case 2:
                             bmpNew.RotateFlip(RotateFlipType.RotateNoneFlipX);

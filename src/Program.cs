@@ -27,8 +27,8 @@ namespace AlraVio
         /// <param name="e"></param>
         private static void OnDeleted(object source, FileSystemEventArgs e)
         {
-            DirectoryInfo DirFilyter = new DirectoryInfo(AlraVio.Properties.Settings.Default.UnhandledFiles);
-            FileInfo[] DotJpgs = DirFilyter.GetFiles(AlraVio.Properties.Settings.Default.FileFilter);
+            DirectoryInfo FolderInfo = new DirectoryInfo(AlraVio.Properties.Settings.Default.UnhandledFiles);
+            FileInfo[] DotJpgs = FolderInfo.GetFiles(AlraVio.Properties.Settings.Default.FileFilter);
             // A file deleted before RunFileWatchPart has made the SpinIcon finds none to stop.
             if (DotJpgs.Length == 0 && MySpinIcon != null)
             {

@@ -305,11 +305,11 @@ namespace AlraVio
             }
 
             // http://www.chilkatsoft.com/refdoc/csSshRef.html
-            SshKey PkKoy = new SshKey();
+            SshKey PkKey = new SshKey();
             // KeyFile holds the key text itself, not a path, since it goes to LoadText.
-            PkKoy.LoadText(KeyFileName);
+            PkKey.LoadText(KeyFileName);
             //  Authenticate using a public key:
-            LastResult = sftp.AuthenticatePk(UserName, PkKoy);
+            LastResult = sftp.AuthenticatePk(UserName, PkKey);
             if (LastResult != true)
             {
                 WriteEntry(sftp.LastErrorText);
