@@ -59,26 +59,26 @@ namespace AlraVio
                 {
                     // Test at filen er tilgængelig læs
                     FileStream MyFileStream = 
-                        File.Open(Files[j].FullName.ToString(),FileMode.Open);
+                        File.Open(Files[j].FullName,FileMode.Open);
                     Program.MyMain.notifyIcon1.Text = TrayText("Overførsel af:\n" + Files[j].Name);
                     MyFileStream.Dispose();
 
                     //Kopiere filen til vores egen backedu folder
-                    if (File.Exists(AlraVio.Properties.Settings.Default.HandledFiles + "/" + Files[j].Name.ToString()))
+                    if (File.Exists(AlraVio.Properties.Settings.Default.HandledFiles + "/" + Files[j].Name))
                     {
                         FileInfo FilInfoSource = new FileInfo(Files[j].FullName);
-                        FileInfo FilInfoDest = new FileInfo(AlraVio.Properties.Settings.Default.HandledFiles + "/" + Files[j].Name.ToString());
+                        FileInfo FilInfoDest = new FileInfo(AlraVio.Properties.Settings.Default.HandledFiles + "/" + Files[j].Name);
                         // A backup of 200 bytes or less is replaced only when the new file is at
                         // least as large; any file over 200 bytes always replaces it.
                         if (FilInfoSource.Length >200 || FilInfoSource.Length >= FilInfoDest.Length)
                         {
-                            File.Delete(AlraVio.Properties.Settings.Default.HandledFiles + "/" + Files[j].Name.ToString());
+                            File.Delete(AlraVio.Properties.Settings.Default.HandledFiles + "/" + Files[j].Name);
                         }
                     }
                     try
                     {
-                        File.Copy(AlraVio.Properties.Settings.Default.UnhandledFiles + "/" + Files[j].Name.ToString(),
-                        AlraVio.Properties.Settings.Default.HandledFiles + "/" + Files[j].Name.ToString());
+                        File.Copy(AlraVio.Properties.Settings.Default.UnhandledFiles + "/" + Files[j].Name,
+                        AlraVio.Properties.Settings.Default.HandledFiles + "/" + Files[j].Name);
 
                     }
                     catch (IOException MyErr)
@@ -91,7 +91,7 @@ namespace AlraVio
                     Program.MyMain.notifyIcon1.Text = TrayText("Omformaterer:\n" + Files[j].Name);
                     // Resize works on the file in place, so the backup copied above keeps the
                     // original.
-                    MyPictureResize.Resize(Files[j].FullName.ToString());
+                    MyPictureResize.Resize(Files[j].FullName);
                     MyPictureResize = null;
 
                     //Send til webshop, hvis det er aktiveret
@@ -100,9 +100,9 @@ namespace AlraVio
                     {
                         // The result is not checked here; SendFileSftp reads it through
                         // SendFileToWebOK, while the shared-folder move ignores it.
-                        bool okWeb = MyFtpClient.SendFileToWeb(
-                            Files[j].FullName.ToString(),
-                            Files[j].Name.ToString());
+                        MyFtpClient.SendFileToWeb(
+                            Files[j].FullName,
+                            Files[j].Name);
                     }
 
                     //Send til hovedFTP serveren
@@ -110,8 +110,8 @@ namespace AlraVio
                     {
                         // Brug Chilkat drivern. 
                             MyFtpClient.SendFileSftp(
-                            Files[j].FullName.ToString(),
-                            Files[j].Name.ToString());
+                            Files[j].FullName,
+                            Files[j].Name);
                     }
                     else
                     {
@@ -119,12 +119,12 @@ namespace AlraVio
                         {
                             // File.Move throws when the target exists, so an older copy in the
                             // shared folder is removed first.
-                            if (File.Exists(AlraVio.Properties.Settings.Default.RemoteFolder + "\\" + Files[j].Name.ToString()))
+                            if (File.Exists(AlraVio.Properties.Settings.Default.RemoteFolder + "\\" + Files[j].Name))
                             {
-                                File.Delete(AlraVio.Properties.Settings.Default.RemoteFolder + "\\" + Files[j].Name.ToString());
+                                File.Delete(AlraVio.Properties.Settings.Default.RemoteFolder + "\\" + Files[j].Name);
                             }
-                            File.Move(Files[j].FullName.ToString(),
-                                AlraVio.Properties.Settings.Default.RemoteFolder + "\\" + Files[j].Name.ToString());
+                            File.Move(Files[j].FullName,
+                                AlraVio.Properties.Settings.Default.RemoteFolder + "\\" + Files[j].Name);
 
                         }
                         catch (IOException MyErr)

@@ -52,8 +52,6 @@ namespace AlraVio
             MySpinIcon.ValvabexSpinStart();
                 if (e != null)
             {
-                FileInfo MyFileIf = new FileInfo(e.FullPath + "\\" + e.Name);
-
                 MyFolderSend = new FolderSend();
                 MyFolderSend.EmptyFolder();
             }
@@ -189,16 +187,15 @@ namespace AlraVio
             MySpinIcon = new SpinIcon();
             MySpinIcon.ValvabexSpinStart();
             //Kald selv sendings funktionen 
-            FileSystemEventArgs e = null;
             FolderSend MyFolderSend = new FolderSend();
             // Sends files that were already in the folder before the watcher started, since those
             // raise no Created event.
             MyFolderSend.EmptyFolder();
             // Passing null is safe here because OnDeleted does not read its arguments.
-            OnDeleted(FileWatch, e);//Kald stop funktionen
+            OnDeleted(FileWatch, null);//Kald stop funktionen
 
-            MyMain.notifyIcon1.ShowBalloonTip(10000, Application.ProductName.ToString(),
-                "VALVABEX Filagent er nu startet\nDu kan nu overfører filer til\n" + Settings.Default.Server.ToString()
+            MyMain.notifyIcon1.ShowBalloonTip(10000, Application.ProductName,
+                "VALVABEX Filagent er nu startet\nDu kan nu overfører filer til\n" + Settings.Default.Server
                 + "\nVed at Kopiere, dem til \n" + Settings.Default.UnhandledFiles,
                 ToolTipIcon.Info);
 
