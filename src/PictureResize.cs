@@ -40,19 +40,17 @@ namespace AlraVio
                 Image imgNew;
                 try
                 {
-                    Image loaded = Image.FromFile(Filename, true);
+                    imgNew = Image.FromFile(Filename, true);
 
                     if (Settings.Default.KeepAspectRatio)
 		            {
                         // With KeepAspectRatio set, the source image's own proportions replace the
                         // configured ones. For example, 3000x2000 at width 1600 gives a height of
                         // 1067.
-                        aspRatio = (Decimal) loaded.Width / (Decimal) loaded.Height;
+                        aspRatio = (Decimal) imgNew.Width / (Decimal) imgNew.Height;
                     }
 
                     newH = (int)Math.Round((Decimal)newW / aspRatio);
-
-                    imgNew = loaded;
                 }
                 catch (OutOfMemoryException e)
                 {

@@ -47,7 +47,6 @@ namespace AlraVio
             SendFileToWeb(FullPath, FileName);
             //Sikrer at filname altid er små breve
             LocalFileName = FileName.ToLower();
-            FileName = LocalFileName;
             WebClient FtpClient = new WebClient();
             UriBuilder FtpUrl = new UriBuilder("ftp", Properties.Settings.Default.Server);
             FtpUrl.Password = Settings.Default.PWD;
@@ -56,7 +55,7 @@ namespace AlraVio
             FtpUrl.UserName = Settings.Default.User;
             try
             {
-                Byte[] Answer= FtpClient.UploadFile(FtpUrl.Uri, FullPath);
+                FtpClient.UploadFile(FtpUrl.Uri, FullPath);
                 //Hvis filen kom afsted, så slet
                 try
                 {
@@ -124,7 +123,7 @@ namespace AlraVio
             try
             {
                 // The delete or move below only runs when the upload returned without throwing.
-                Byte[] Answer= FtpClient.UploadFile(FtpUrl.Uri, fullPath);
+                FtpClient.UploadFile(FtpUrl.Uri, fullPath);
                 //Hvis filen kom afsted, så slet, ellers flyt til fejlmappen
                 if (SendFileToWebOK)
                 {
@@ -215,7 +214,6 @@ namespace AlraVio
         {
             bool retur = true;
             LocalFileName = FileName.ToLower();
-            FileName = LocalFileName;
             WebClient WebShopClient = new WebClient();
             UriBuilder UrlWebShop = new UriBuilder("ftp", Settings.Default.WebServer);
 
@@ -223,10 +221,9 @@ namespace AlraVio
             // name.
             UrlWebShop.Path = Settings.Default.WebRemoteFolder + "/" + LocalFileName;
             WebShopClient.Credentials = WebCredentials;
-            Byte[] Answer;
             try
             {
-                Answer= WebShopClient.UploadFile(UrlWebShop.Uri, FullPath);
+                WebShopClient.UploadFile(UrlWebShop.Uri, FullPath);
             }
             catch (WebException Err)
             {
@@ -266,15 +263,13 @@ namespace AlraVio
           
           )
         {
-            string UserName = User;
-            string KeyFileName = KeyFile;
             // An empty or null target keeps the local path as the remote name.
             if (Target == null || Target.Length == 0) Target = Filename;
 
             //  Log attempts
             WriteEntry(
                 string.Format("JMAsFTP {0} {1} {2} {3} {4}\r\n",
-                Hostname, UserName, KeyFileName, Filename, Target));
+                Hostname, User, KeyFile, Filename, Target));
             bool LastResult;
             //  Set up, then connect and login for the initial transfer.
             Global DosFtpUnlock = new Global();
@@ -307,9 +302,9 @@ namespace AlraVio
             // http://www.chilkatsoft.com/refdoc/csSshRef.html
             SshKey PkKey = new SshKey();
             // KeyFile holds the key text itself, not a path, since it goes to LoadText.
-            PkKey.LoadText(KeyFileName);
+            PkKey.LoadText(KeyFile);
             //  Authenticate using a public key:
-            LastResult = sftp.AuthenticatePk(UserName, PkKey);
+            LastResult = sftp.AuthenticatePk(User, PkKey);
             if (LastResult != true)
             {
                 WriteEntry(sftp.LastErrorText);
@@ -370,15 +365,13 @@ namespace AlraVio
         {
         int  port =22;
         //  Sets  up and connects/logs in in preparation for the first file transfer.
-        string UserName=User;
-        string Password=Passwd;
         if (Target == null || Target.Length == 0) Target = Filename;
         // Path.Combine puts the remote name under RemoteFolder; SFTP paths take "/" on every system.
         Target = Path.Combine(Settings.Default.RemoteFolder,Target).Replace(Path.DirectorySeparatorChar, '/');
     
         //  Log attempts
         WriteEntry(string.Format("JMAsFTP {0} {1} {2} {3} {4}\r\n",
-            Hostname, UserName, "****", Filename, Target));
+            Hostname, User, "****", Filename, Target));
         bool LastResult;
 	    //  Set up, then connect and login for the initial transfer.
         Global DosFtpUnlock = new Global();
@@ -406,7 +399,7 @@ namespace AlraVio
         }
 
         //  Authenticate using login/password:
-        LastResult = sftp.AuthenticatePw(UserName, Password);
+        LastResult = sftp.AuthenticatePw(User, Passwd);
         if (LastResult != true)
         {
             WriteEntry(sftp.LastErrorText);
@@ -515,7 +508,6 @@ namespace AlraVio
 
         public void UploadProgressChange(object sender, System.Net.UploadProgressChangedEventArgs e)
         {
-            WebClient WebUploader = (WebClient)sender;
         }
     }
 }
